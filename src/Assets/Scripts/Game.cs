@@ -112,10 +112,10 @@ public class Game : MonoBehaviour {
 		color3 = Constants.color3 [colorScheme];
 		gameFontColor = Constants.gameFontColor [colorScheme];
 
-		float i = (float)maxColumns, j;
-		i /= 8.0f;
-		i -= 0.25f;
-		j = (maxRows / 2) * -1 - 0.75f;
+		float x = maxColumns, y;
+		x /= 8.0f;
+		x -= 0.25f;
+		y = (maxRows / 2) * -1 - 0.75f;
 
 		Texture2D texMenu = Resources.Load<Texture2D> (menuIcon);
 		Sprite spriteMenu = Sprite.Create (texMenu, new Rect (0.0f, 0.0f, 50.0f, 50.0f), new Vector2 (0.0f, 0.0f));
@@ -124,15 +124,15 @@ public class Game : MonoBehaviour {
 		goMenu.AddComponent<SpriteRenderer> ();
 		SpriteRenderer srMenu = goMenu.GetComponent<SpriteRenderer> ();
 		srMenu.sprite = spriteMenu;
-		Vector3 posM = new Vector3 (i, j, 0.0f);
+		Vector3 posM = new Vector3 (x, y, 0.0f);
 		goMenu.transform.position = posM;
 		goMenu.AddComponent<BoxCollider2D> ();
 
-		i = (float)maxColumns;
-		i /= 8.0f;
-		i *= -1;
-		i -= 0.25f;
-		j = (maxRows / 2) * -1 - 0.75f;
+		x = maxColumns;
+		x /= 8.0f;
+		x *= -1;
+		x -= 0.25f;
+		y = (maxRows / 2) * -1 - 0.75f;
 
 		Texture2D texPeek = Resources.Load<Texture2D> (peekIcon);
 		Sprite spritePeek = Sprite.Create (texPeek, new Rect (0.0f, 0.0f, 50.0f, 50.0f), new Vector2 (0.0f, 0.0f));
@@ -141,7 +141,7 @@ public class Game : MonoBehaviour {
 		goPeek.AddComponent<SpriteRenderer> ();
 		SpriteRenderer srPeek = goPeek.GetComponent<SpriteRenderer> ();
 		srPeek.sprite = spritePeek;
-		Vector3 posP = new Vector3 (i, j, 0.0f);
+		Vector3 posP = new Vector3 (x, y, 0.0f);
 		goPeek.transform.position = posP;
 		goPeek.AddComponent<BoxCollider2D> ();
 
@@ -154,10 +154,10 @@ public class Game : MonoBehaviour {
 		if (!GameData.levelDrawn) {
 
 			//Initialize GameData with background tiles
-			for (int i2 = 0; i2 < maxColumns; i2++) {
-				for (int j2 = 0; j2 < maxRows; j2++) {
-					GameData.solution [i2, j2] = backgroundTile;
-					GameData.partialFlags [i2, j2] = false;
+			for (int i = 0; i < maxColumns; i++) {
+				for (int j = 0; j < maxRows; j++) {
+					GameData.solution [i, j] = backgroundTile;
+					GameData.partialFlags [i, j] = false;
 				}
 			}
 
@@ -174,8 +174,8 @@ public class Game : MonoBehaviour {
 			bool intersectReq = false;
 			bool shortSide = true;
 			rectColors = new bool[3];
-			for (int i2 = 0; i2 < 3; i2++) {
-				rectColors [i2] = false;
+			for (int i = 0; i < 3; i++) {
+				rectColors [i] = false;
 			}
 			int colorNum = 1;
 			if (GameData.level == 1) {
@@ -207,10 +207,10 @@ public class Game : MonoBehaviour {
 				int threshold = rects * 10000;
 				solutionAttemptsMaxed = attempts > threshold;
 				if (solutionAttemptsMaxed && solutionAttempts < extraMultiColorAttempts) {
-					for (int i2 = 0; i2 < maxColumns; i2++) {
-						for (int j2 = 0; j2 < maxRows; j2++) {
-							GameData.solution [i2, j2] = backgroundTile;
-							GameData.partialFlags [i2, j2] = false;
+					for (int i = 0; i < maxColumns; i++) {
+						for (int j = 0; j < maxRows; j++) {
+							GameData.solution [i, j] = backgroundTile;
+							GameData.partialFlags [i, j] = false;
 						}
 					}
 					rects = 0;
@@ -221,22 +221,22 @@ public class Game : MonoBehaviour {
 			} while (tryAgain);
 
 			//Set peek solution
-			for (int i2 = 0; i2 < maxColumns; i2++) {
-				for (int j2 = 0; j2 < maxRows; j2++) {
-					GameData.peekSolution [i2, j2] = GameData.solution [i2, j2];
-					GameData.partialSolution [i2, j2] = GameData.solution [i2, j2];
+			for (int i = 0; i < maxColumns; i++) {
+				for (int j = 0; j < maxRows; j++) {
+					GameData.peekSolution [i, j] = GameData.solution [i, j];
+					GameData.partialSolution [i, j] = GameData.solution [i, j];
 				}
 			}
 
 		}
 		
-		for (int i2 = 0; i2 < maxColumns; i2++) {
-			for (int j2 = 0; j2 < maxRows; j2++) { //Initialize PeekTiles array
-				PeekTiles [i2, j2] = new Tile ();
-				PeekTiles [i2, j2].GameObject = AddSprite (GameData.peekSolution [i2, j2], i2, j2);
-				PeekTiles [i2, j2].CurrentI = i2;
-				PeekTiles [i2, j2].CurrentJ = j2;
-				PeekTiles [i2, j2].GameObject.SetActive (false);
+		for (int i = 0; i < maxColumns; i++) {
+			for (int j = 0; j < maxRows; j++) { //Initialize PeekTiles array
+				PeekTiles [i, j] = new Tile ();
+				PeekTiles [i, j].GameObject = AddSprite (GameData.peekSolution [i, j], i, j);
+				PeekTiles [i, j].CurrentI = i;
+				PeekTiles [i, j].CurrentJ = j;
+				PeekTiles [i, j].GameObject.SetActive (false);
 			}
 		}
 
@@ -247,23 +247,23 @@ public class Game : MonoBehaviour {
 
 		//If user used a peek and chose to restart, reset level to its partially scrambled state
 		if (GameData.restartPartial) {
-			for (int i2 = 0; i2 < maxColumns; i2++) {
-				for (int j2 = 0; j2 < maxRows; j2++) {
-					GameData.solution [i2, j2] = GameData.partialSolution [i2, j2];
+			for (int i = 0; i < maxColumns; i++) {
+				for (int j = 0; j < maxRows; j++) {
+					GameData.solution [i, j] = GameData.partialSolution [i, j];
 				}
 			}
 			GameData.restartPartial = false;
 		}
 
 		//This is the start of any new level, use what's in GameData
-		for (int i2 = 0; i2 < maxColumns; i2++) {
-			for (int j2 = 0; j2 < maxRows; j2++) {
-				Tiles [i2, j2] = new Tile ();
-				Tiles [i2, j2].GameObject = AddSprite (GameData.solution [i2, j2], i2, j2);
-				Tiles [i2, j2].CurrentI = i2;
-				Tiles [i2, j2].CurrentJ = j2;
-				if (Tiles [i2, j2].GameObject.GetComponent<BoxCollider2D> () == null) { //Make sure boxcollider added
-					Tiles [i2, j2].GameObject.AddComponent<BoxCollider2D> ();
+		for (int i = 0; i < maxColumns; i++) {
+			for (int j = 0; j < maxRows; j++) {
+				Tiles [i, j] = new Tile ();
+				Tiles [i, j].GameObject = AddSprite (GameData.solution [i, j], i, j);
+				Tiles [i, j].CurrentI = i;
+				Tiles [i, j].CurrentJ = j;
+				if (Tiles [i, j].GameObject.GetComponent<BoxCollider2D> () == null) { //Make sure boxcollider added
+					Tiles [i, j].GameObject.AddComponent<BoxCollider2D> ();
 				}
 			}
 		}
