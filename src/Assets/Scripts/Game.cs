@@ -181,7 +181,7 @@ public class Game : MonoBehaviour {
 			if (GameData.level == 1) {
 				rectCount = 2;
 			} else if (GameData.level <= 36) {
-				rectCount = Mathf.RoundToInt ((float)(GameData.level / 12)) + 3;
+				rectCount = Mathf.RoundToInt (GameData.level / 12) + 3;
 				intersectReq = true;
 				extraMultiColorAttempts = 3;
 			} else if (GameData.level <= 100) {
@@ -189,11 +189,11 @@ public class Game : MonoBehaviour {
 				intersectReq = true;
 				extraMultiColorAttempts = 3;
 			} else if (GameData.level <= 1000) {
-				rectCount = Mathf.FloorToInt ((float)(GameData.level / 100)) + 6;
+				rectCount = Mathf.FloorToInt (GameData.level / 100) + 6;
 				intersectReq = true;
 				extraMultiColorAttempts = 3;
 			} else {
-				rectCount = Mathf.FloorToInt ((float)(GameData.level / 100)) + 6;
+				rectCount = Mathf.FloorToInt (GameData.level / 100) + 6;
 			}
 			do {
 				if (DrawRandomRect (shortSide, multiColorReq, intersectReq, rectCount, rects, colorNum)) {
