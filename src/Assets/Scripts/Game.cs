@@ -534,14 +534,14 @@ public class Game : MonoBehaviour {
 			return true;
 		}
 		char[] cThis = thisTile.ToCharArray(), cLeft, cRight, cUp, cDown;
-		int C1 = 0, C2 = 2, C3 = 4, C4 = 6;
+		int upEdge = 0, rightEdge = 2, downEdge = 4, leftEdge = 6;
 
 		//Check left
 		if (i > 0) {
 			left = GameData.solution [i - 1, j];
 			if (left.Length > 0) {
 				cLeft = left.ToCharArray ();
-				if (cLeft [C2] != cThis [C4]) {
+				if (cLeft [rightEdge] != cThis [leftEdge]) {
 					return false;
 				}
 			}
@@ -552,7 +552,7 @@ public class Game : MonoBehaviour {
 			right = GameData.solution [i + 1, j];
 			if (right.Length > 0) {
 				cRight = right.ToCharArray ();
-				if (cRight [C4] != cThis [C2]) {
+				if (cRight [leftEdge] != cThis [rightEdge]) {
 					return false;
 				}
 			}
@@ -563,7 +563,7 @@ public class Game : MonoBehaviour {
 			up = GameData.solution [i, j - 1];
 			if (up.Length > 0) {
 				cUp = up.ToCharArray ();
-				if (cUp [C3] != cThis [C1]) {
+				if (cUp [downEdge] != cThis [upEdge]) {
 					return false;
 				}
 			}
@@ -574,7 +574,7 @@ public class Game : MonoBehaviour {
 			down = GameData.solution [i, j + 1];
 			if (down.Length > 0) {
 				cDown = down.ToCharArray ();
-				if (cDown [C1] != cThis [C3]) {
+				if (cDown [upEdge] != cThis [downEdge]) {
 					return false;
 				}
 			}
@@ -1053,12 +1053,12 @@ public class Game : MonoBehaviour {
 					if (sectionMove [i, k]) {
 						string left, right, up, down;
 						char[] cLeft, cRight, cUp, cDown;
-						int C1 = 0, C2 = 2, C3 = 4, C4 = 6;
+						int upEdge = 0, rightEdge = 2, downEdge = 4, leftEdge = 6;
 						if (i > 0) {
 							left = GameData.solution [i - 1, k];
 							if (left.Length > 0) {
 								cLeft = left.ToCharArray ();
-								if (charArr [C4] != backgroundColor && cLeft [C2] == charArr [C4]) {
+								if (charArr [leftEdge] != backgroundColor && cLeft [rightEdge] == charArr [leftEdge]) {
 									sectionMove [i - 1, k] = true;
 								}
 							}
@@ -1067,7 +1067,7 @@ public class Game : MonoBehaviour {
 							right = GameData.solution [i + 1, k];
 							if (right.Length > 0) {
 								cRight = right.ToCharArray ();
-								if (charArr [C2] != backgroundColor && cRight [C4] == charArr [C2]) {
+								if (charArr [rightEdge] != backgroundColor && cRight [leftEdge] == charArr [rightEdge]) {
 									sectionMove [i + 1, k] = true;
 								}
 							}
@@ -1076,7 +1076,7 @@ public class Game : MonoBehaviour {
 							up = GameData.solution [i, k - 1];
 							if (up.Length > 0) {
 								cUp = up.ToCharArray ();
-								if (charArr [C1] != backgroundColor && cUp [C3] == charArr [C1]) {
+								if (charArr [upEdge] != backgroundColor && cUp [downEdge] == charArr [upEdge]) {
 									sectionMove [i, k - 1] = true;
 								}
 							}
@@ -1085,7 +1085,7 @@ public class Game : MonoBehaviour {
 							down = GameData.solution [i, k + 1];
 							if (down.Length > 0) {
 								cDown = down.ToCharArray ();
-								if (charArr [C3] != backgroundColor && cDown [C1] == charArr [C3]) {
+								if (charArr [downEdge] != backgroundColor && cDown [upEdge] == charArr [downEdge]) {
 									sectionMove [i, k + 1] = true;
 								}
 							}
