@@ -273,22 +273,18 @@ public class Game : MonoBehaviour {
 
 	//Gets Row/Column from X/Y
 	private int getI(float x) {
-		int i = Mathf.RoundToInt(x + maxColumns / 2 + columnOffset);
-		return i;
+		return Mathf.RoundToInt(x + maxColumns / 2 + columnOffset);
 	}
 	private int getJ(float y) {
-		int j = Mathf.RoundToInt(maxRows / 2 - y);
-		return j;
+		return Mathf.RoundToInt(maxRows / 2 - y);
 	}
 
 	//Gets X/Y from Row/Column
 	private float getX(int i) {
-		float x = i - maxColumns / 2 - columnOffset;
-		return x;
+		return i - maxColumns / 2 - columnOffset;
 	}
 	private float getY(int j) {
-		float y = (j - maxRows / 2) * -1;
-		return y;
+		return (j - maxRows / 2) * -1;
 	}
 
 	//Adds a tile to the game
