@@ -1028,7 +1028,7 @@ public class Game : MonoBehaviour {
 	//For mass movement, this checks all tiles in a selected section
 	void SelectSection(int anchorI, int anchorJ) {
 		int anchorNeighborsN = 1, anchorNeighborsO = 0;
-		int j = 0;
+		int passes = 0;
 		longMinI = maxColumns - 1;
 		longMaxI = 0;
 		longMinJ = maxRows - 1;
@@ -1039,8 +1039,8 @@ public class Game : MonoBehaviour {
 			}
 		}
 		sectionMove [anchorI, anchorJ] = true;
-		while (anchorNeighborsN > anchorNeighborsO && j <= maxColumns * maxRows) {
-			j++;
+		while (anchorNeighborsN > anchorNeighborsO && passes <= maxColumns * maxRows) {
+			passes++;
 			anchorNeighborsO = anchorNeighborsN;
 			for (int i = 0; i < maxColumns; i++) {
 				for (int k = 0; k < maxRows; k++) {
