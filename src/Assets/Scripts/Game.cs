@@ -1194,14 +1194,14 @@ public class Game : MonoBehaviour {
 
 	//Check if tile animation has completed, if so, swap
 	void CheckIfAnimationEnded() {
-		float deltaSelX = TileSel.GameObject.transform.position.x;
-		float deltaSelY = TileSel.GameObject.transform.position.y;
-		float diffSelX = Mathf.Abs(deltaSelX - destSel.x);
-		float diffSelY = Mathf.Abs(deltaSelY - destSel.y);
-		float deltaSwapX = TileSwap.GameObject.transform.position.x;
-		float deltaSwapY = TileSwap.GameObject.transform.position.y;
-		float diffSwapX = Mathf.Abs (deltaSwapX - destSwap.x);
-		float diffSwapY = Mathf.Abs (deltaSwapY - destSwap.y);
+		float selX = TileSel.GameObject.transform.position.x;
+		float selY = TileSel.GameObject.transform.position.y;
+		float diffSelX = Mathf.Abs(selX - destSel.x);
+		float diffSelY = Mathf.Abs(selY - destSel.y);
+		float swapX = TileSwap.GameObject.transform.position.x;
+		float swapY = TileSwap.GameObject.transform.position.y;
+		float diffSwapX = Mathf.Abs (swapX - destSwap.x);
+		float diffSwapY = Mathf.Abs (swapY - destSwap.y);
 		if (diffSelX <= 0.1f && diffSelY <= 0.1f && diffSwapX <= 0.1f && diffSwapY <= 0.1f) {
 			animStarted = false;
 			string goName = TileSel.GameObject.name;
@@ -1268,10 +1268,10 @@ public class Game : MonoBehaviour {
 
 	//Like CheckIfAnimationEnded, but many tiles
 	void CheckIfMassAnimationEnded() {
-		float deltaSelX = TileSel.GameObject.transform.position.x;
-		float deltaSelY = TileSel.GameObject.transform.position.y;
-		float diffSelX = Mathf.Abs(deltaSelX - destSel.x);
-		float diffSelY = Mathf.Abs(deltaSelY - destSel.y);
+		float selX = TileSel.GameObject.transform.position.x;
+		float selY = TileSel.GameObject.transform.position.y;
+		float diffSelX = Mathf.Abs(selX - destSel.x);
+		float diffSelY = Mathf.Abs(selY - destSel.y);
 		if (diffSelX <= 0.1f && diffSelY <= 0.1f) {
 			animStarted = false;
 			for (int i = 0; i < maxColumns; i++) {
